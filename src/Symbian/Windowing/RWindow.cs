@@ -73,7 +73,7 @@ namespace Symbian.Windowing
 		private static extern void Invalidate(IntPtr _this,ref Rectangle rect);
 
 		[DllImport("ws32.dll", EntryPoint="#267", CallingConvention=CallingConvention.ThisCall)]
-		private static extern void GetInvalidRegion(IntPtr _this,ref RRegion region);
+		private static extern void GetInvalidRegion(IntPtr _this,IntPtr region);
 
 		[DllImport("ws32.dll", EntryPoint="#224", CallingConvention=CallingConvention.ThisCall)]
 		private static extern void Close(IntPtr _this);
@@ -270,7 +270,7 @@ namespace Symbian.Windowing
 		/// </summary>
 		public static void GetInvalidRegionForWindow(IntPtr window,ref RRegion region)
 		{
-			GetInvalidRegion(window,ref region);
+			GetInvalidRegion(window,region.NativePointer);
 		}
 
 		/// <summary>

@@ -78,7 +78,7 @@ namespace Symbian.Windowing
 		public Rectangle Rect {	get { return _rect;	}	}
 	}
 
-	internal class RWsSession
+	internal class RWsSession : SafeHandle
 	{
 		[DllImport("ws32.dll", EntryPoint="#1", CallingConvention=CallingConvention.ThisCall)]
 		static extern void EventReady (RWsSession _this, ref TRequestStatus aStat);
@@ -118,8 +118,22 @@ namespace Symbian.Windowing
 		/// from CEikonEnv.Static.WsSession.
 		/// </summary>
 		private RWsSession ()
+			: base (IntPtr.Zero, false)
 		{
 
+		}
+
+		/// <summary>
+		/// The native session belongs to the environment, so nothing is released here.
+		/// </summary>
+		public override bool IsInvalid
+		{
+			get { return handle == IntPtr.Zero; }
+		}
+
+		protected override bool ReleaseHandle ()
+		{
+			return true;
 		}
 
 		public int ResourceCount

@@ -310,9 +310,8 @@ namespace System.Drawing
 				
 			if (rect.X != 0 || rect.Y != 0)
 				ptr = new IntPtr (ptr.ToInt64() + rect.Y * stride + rect.X * bpp / 8);
-			// The returned data reports the full image width and height, not the size of rect,
-			// together with the offset pointer.
-			return new BitmapData (Width, Height, stride, format, ptr);
+			// The returned data reports the size of rect, together with the offset pointer.
+			return new BitmapData (rect.Width, rect.Height, stride, format, ptr);
 			
 		}
 		

@@ -29,7 +29,7 @@ namespace Symbian.Windowing.Bmp
         /// <param name='activeObject'>
         /// Active object.
         /// </param>
-        protected override void IssueRequest(Net.CActive activeObject) {
+        protected override unsafe void IssueRequest(Net.CActive activeObject) {
             // Create the new bitmaps
             decodedBitmap = new CFbsBitmap();
 			// The decoder is created before any bitmap size is known, because frame 0's info

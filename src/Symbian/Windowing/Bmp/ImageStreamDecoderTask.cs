@@ -29,7 +29,7 @@ namespace Symbian.Windowing.Bmp
         /// <param name='activeObject'>
         /// Active object.
         /// </param>
-        protected override void IssueRequest(Net.CActive activeObject) {
+        protected override unsafe void IssueRequest(Net.CActive activeObject) {
             // Create the new bitmap
             decodedBitmap = new CFbsBitmap();
 

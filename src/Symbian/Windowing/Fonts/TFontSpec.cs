@@ -10,7 +10,7 @@ namespace Symbian.Windowing.Fonts
     /// start at 4. Flags are at 52, height at 56 and style flags at 60, followed by two reserved
     /// words.
     /// </summary>
-    [StructLayout(LayoutKind.Explicit)]
+    [StructLayout(LayoutKind.Explicit, CharSet = CharSet.Unicode)]
     internal struct TFontSpec
     {
         #region native

@@ -1,0 +1,15 @@
+namespace System.Drawing
+{
+	public enum ContentAlignment
+	{
+		TopLeft = 1,
+		TopCenter = 2,
+		TopRight = 4,
+		MiddleLeft = 16,
+		MiddleCenter = 32,
+		MiddleRight = 64,
+		BottomLeft = 256,
+		BottomCenter = 512,
+		BottomRight = 1024
+	}
+}
