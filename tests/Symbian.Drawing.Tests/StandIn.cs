@@ -1,5 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
+using Xunit;
+
+// The stand-in's state and call log are process-wide: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Symbian.Drawing.Tests
 {
