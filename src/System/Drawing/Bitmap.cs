@@ -94,6 +94,7 @@ namespace System.Drawing
 			// one.
 			nativeBitmap.Create(srBitmap.Size, srBitmap.NativeBitmap.DisplayMode);
 			this.NativeBitmap = nativeBitmap;
+			_size = nativeBitmap.Size;
 
 			CFbsBitmapDevice nativeBitmapDevice = new CFbsBitmapDevice(nativeBitmap);
 			CFbsBitGc nativeBitGc = nativeBitmapDevice.CreateContext();
