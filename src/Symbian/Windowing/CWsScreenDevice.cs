@@ -31,7 +31,7 @@ namespace Symbian.Windowing
         static extern int CreateContext(IntPtr NativePointer, out IntPtr graphicsContext);
 
         [DllImport("ws32.dll", EntryPoint = "#175", CallingConvention = CallingConvention.ThisCall)]
-        static extern void ReleaseFont(IntPtr font);
+        static extern void ReleaseFont(IntPtr _this, IntPtr font);
         [DllImport("ws32.dll", EntryPoint = "#482", CallingConvention = CallingConvention.ThisCall)]
         static extern int GetNearestFontToDesignHeightInPixels(IntPtr _this, out IntPtr font, ref TFontSpec fontSpec);
         [DllImport("ws32.dll", EntryPoint = "#180", CallingConvention = CallingConvention.ThisCall)]
@@ -157,7 +157,7 @@ namespace Symbian.Windowing
         public override void ReleaseFont(CFbsFont font)
         {
             if (IsDisposed) { return; }
-            ReleaseFont(font.NativePointer);
+            ReleaseFont(NativePtr, font.NativePointer);
         }
 
         /// <summary>
