@@ -72,6 +72,7 @@ namespace Symbian.Drawing.Tests
 			{
 				var data = bitmap.LockBits(new Rectangle(1, 1, 2, 2), ImageLockMode.ReadWrite, lockAs);
 				Assert.Equal(bitmap.NativeBitmap.Stride, data.Stride);
+				Assert.Equal((2, 2), (data.Width, data.Height));
 				Marshal.Copy(pixel, 0, data.Scan0, pixel.Length);
 				Marshal.Copy(pixel, 0, data.Scan0 + data.Stride + pixel.Length, pixel.Length);
 				bitmap.UnlockBits(data);
