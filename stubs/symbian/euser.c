@@ -101,6 +101,13 @@ void CActiveScheduler_Install(CActiveScheduler *aScheduler)
 }
 ORDINAL(428, CActiveScheduler_Install)
 
+/* The stand-in's active objects are never scheduled: taking one off is recorded. */
+void CActive_Deque(void *aThis)
+{
+	standin_logf("euser", "CActive::Deque %p", aThis);
+}
+ORDINAL(1087, CActive_Deque)
+
 /* The call log. */
 static pthread_mutex_t logLock = PTHREAD_MUTEX_INITIALIZER;
 static char *logText;

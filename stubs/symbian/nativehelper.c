@@ -1,6 +1,6 @@
 /*
- * Stand-in for the library's native helper (nativehelper.dll): the environment's session,
- * screen device and root window group.
+ * Stand-in for the library's native helper (nativehelper.dll): the environment's app UI, session,
+ * screen device and root window group, and putting the environment back on the scheduler.
  */
 #include "ws.h"
 
@@ -21,3 +21,15 @@ CWsScreenDevice *ScreenDevice(void)
 	return standin_screen_device();
 }
 ORDINAL(9, ScreenDevice)
+
+void *AppUi(void)
+{
+	return standin_env()->iAppUi;
+}
+ORDINAL(20, AppUi)
+
+void ReAddCoeEnv(void)
+{
+	standin_logf("nativehelper", "ReAddCoeEnv %p", standin_env());
+}
+ORDINAL(96, ReAddCoeEnv)
