@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Runtime.InteropServices;
 using Symbian.Windowing;
 using Symbian.Windowing.Bmp;
 using Symbian.Windowing.Fonts;
@@ -60,6 +59,7 @@ namespace Symbian.Drawing.Tests
 			gc.DiscardFont();
 			gc.SetClippingRect(ref clip);
 			gc.CancelClippingRect();
+			gc.SetClippingRegion(new Region(clip));
 			gc.CancelClippingRegion();
 			gc.Reset();
 			gc.Deactivate();
@@ -78,7 +78,7 @@ namespace Symbian.Drawing.Tests
 				$"BitBlt (1,2) {p} (0,0,2,2)", $"BitBltMasked (1,2) {c} (0,0,2,2) {m} 0",
 				$"DrawBitmap (1,1,8,4) {p} (0,0,2,2)", $"DrawBitmapMasked (1,1,8,4) {c} (0,0,2,2) {m} 1",
 				"UseFont 0x1234", "SetUnderlineStyle 1", "SetStrikethroughStyle 0", "DrawText \"Hi\" (5,6)", "DiscardFont",
-				"SetClippingRect (2,3,4,5)", "CancelClippingRect", "CancelClippingRegion", "Reset", "Deactivate"
+				"SetClippingRect (2,3,4,5)", "CancelClippingRect", "SetClippingRegion (2,3,4,5)", "CancelClippingRegion", "Reset", "Deactivate"
 			};
 			Assert.Equal(string.Concat(Array.ConvertAll(calls, call =>
 				$"ws32 CWindowGc::{call.Split(' ')[0]} {w}{call.Substring(call.Split(' ')[0].Length)}\n")), StandIn.TakeLog());
@@ -113,14 +113,13 @@ namespace Symbian.Drawing.Tests
 			Assert.Equal((pixels * 10, pixels * 10), (device.HorizontalPixelsToTwips(pixels), device.VerticalPixelsToTwips(pixels)));
 		}
 
-		// The screen converts at 10 twips a pixel, any other device (this memory stands for a
-		// bitmap device) at 15.
+		// The screen converts at 10 twips a pixel, a bitmap device at 15.
 		[Theory]
 		[InlineData(true, 10)]
 		[InlineData(false, 15)]
 		public void DeviceMapConvertsAtTheDevicesOwnFactor(bool screen, int f)
 		{
-			MGraphicsDeviceMap map = screen ? CWsScreenDevice.Current : CWsScreenDevice.FromExisting(Marshal.AllocForNativeType(NativeType.Obj));
+			MGraphicsDeviceMap map = screen ? CWsScreenDevice.Current : new CFbsBitmapDevice(new Bitmap(1, 1).NativeBitmap);
 			Assert.Equal(new Point(2 * f, -3 * f), map.PixelsToTwips(new Point(2, -3)));
 			Assert.Equal(new Rectangle(f, 2 * f, 3 * f, 4 * f), map.PixelsToTwips(new Rectangle(1, 2, 3, 4)));
 			Assert.Equal(new Point(1, -2), map.TwipsToPixels(new Point(f + f / 2 - 1, -2 * f + f / 2 - 1)));

@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Symbian.Windowing;
 using Xunit;
@@ -20,21 +18,13 @@ namespace Symbian.Drawing.Tests
 		// A pointer as the call log prints it.
 		internal static string Ptr(IntPtr p) => "0x" + p.ToString("x");
 
-		// RRegion's zeroed memory, as its constructor leaves it, without euser's RRegion functions;
-		// InvalidRegion reads what GetInvalidRegion puts there.
-		private static RRegion NewRegion()
-		{
-			var region = (RRegion)RuntimeHelpers.GetUninitializedObject(typeof(RRegion));
-			typeof(RRegion).GetField("_this", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(region, Marshal.AllocForNativeType(NativeType.Obj));
-			return region;
-		}
-
 		private static Rectangle[] InvalidRegion(IntPtr window)
 		{
-			RRegion region = NewRegion();
+			RRegion region = new RRegion();
 			RWindow.GetInvalidRegionForWindow(window, ref region);
-			IntPtr p = region.NativePointer, rects = Marshal.ReadIntPtr(p, 16);
-			return Enumerable.Range(0, Marshal.ReadInt32(p)).Select(i => Marshal.PtrToStructure<Rectangle>(rects + 16 * i)).ToArray();
+			Rectangle[] rects = Enumerable.Range(0, region.RectangleCount).Select(i => region[i]).ToArray();
+			region.Dispose();
+			return rects;
 		}
 
 		[Fact]
