@@ -3,7 +3,7 @@
  * the bitmap's memory. Plots, clears, rectangle fills and bitmap copies change the pixels; lines,
  * ellipses, polygons, polylines, text and settings with no other visible effect are logged.
  */
-#include "symbian.h"
+#include "ws.h"
 #include <stdio.h>
 #include <stdlib.h>
 
@@ -14,8 +14,6 @@ TInt CFbsBitmap_Handle(const CFbsBitmap *aThis);
 
 enum { ENullPen, ESolidPen };
 enum { ENullBrush, ESolidBrush, EPatternedBrush };
-/* 1440 twips an inch at the device's 96 dpi. */
-#define KTwipsPerPixel 15
 
 typedef struct CFbsBitmapDevice
 {
@@ -83,15 +81,14 @@ ORDINAL(44, CFbsBitmapDevice_NewL)
 /* Both axes: rounded to the nearest pixel. */
 TInt CFbsBitmapDevice_TwipsToPixels(const CFbsBitmapDevice *aThis, TInt aTwips)
 {
-	TInt half = KTwipsPerPixel / 2;
-	return aTwips >= 0 ? (aTwips + half) / KTwipsPerPixel : -((half - aTwips) / KTwipsPerPixel);
+	return standin_twips_to_pixels(aTwips, KBitmapTwipsPerPixel);
 }
 ORDINAL(182, CFbsBitmapDevice_TwipsToPixels)
 ORDINAL(180, CFbsBitmapDevice_TwipsToPixels)
 
 TInt CFbsBitmapDevice_PixelsToTwips(const CFbsBitmapDevice *aThis, TInt aPixels)
 {
-	return aPixels * KTwipsPerPixel;
+	return aPixels * KBitmapTwipsPerPixel;
 }
 ORDINAL(181, CFbsBitmapDevice_PixelsToTwips)
 ORDINAL(179, CFbsBitmapDevice_PixelsToTwips)

@@ -5,8 +5,6 @@
  */
 #include "ws.h"
 
-enum { KBitmapTwipsPerPixel = 15 };
-
 static TInt PerPixel(const void *aDevice)
 {
 	return aDevice == standin_screen_device() ? KScreenTwipsPerPixel : KBitmapTwipsPerPixel;

@@ -9,6 +9,8 @@
 
 /* The fixed screen: one mode, its size in pixels, its display mode, 10 twips to a pixel. */
 enum { KScreenWidth = 240, KScreenHeight = 320, KScreenMode = EColor16MU, KScreenTwipsPerPixel = 10 };
+/* A bitmap device: 1440 twips an inch at its 96 dpi. */
+enum { KBitmapTwipsPerPixel = 15 };
 
 /* The session that the environment holds (RWsSession's SafeHandle carries its address). */
 typedef struct RWsSession { TInt iHandle; } RWsSession;
