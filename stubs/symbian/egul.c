@@ -13,7 +13,7 @@ static TUint Channel(TUint aStart, TUint aEnd, TInt aShift, TInt aStep, TInt aSt
 
 /* Makes the bitmap a strip aBreadth across and one pixel for each step of colour along the
  * orientation (top to bottom when vertical), from the start colour to the end colour, in
- * 16M colour. Leaves (does nothing) when the bitmap cannot be made. */
+ * 16MU colour. Leaves (does nothing) when the bitmap cannot be made. */
 void CreateGradientBitmapL(CFbsBitmap *aBitmap, const RWsSession *aWs, TInt aBreadth, TInt aOrientation, TRgb aStart, TRgb aEnd)
 {
 	TInt steps = 1;
