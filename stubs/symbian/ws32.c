@@ -536,24 +536,35 @@ void RWindowGroup_CancelTextCursor(RWindowGroup *aThis)
 }
 ORDINAL(142, RWindowGroup_CancelTextCursor)
 
-/* RWsSession: the one session's events and redraws. */
-void RWsSession_EventReady(RWsSession *aThis, TRequestStatus *aStatus)
+/* RWsSession: the one session's events and redraws. A request waits in its slot until
+ * something can complete it, or is cancelled. */
+static void Request(TRequestStatus **aSlot, TRequestStatus *aStatus)
 {
 	Lock(NULL);
 	aStatus->iStatus = KRequestPending;
-	eventStatus = aStatus;
+	*aSlot = aStatus;
 	Wake();
 	Unlock();
+}
+
+static void Cancel(TRequestStatus **aSlot)
+{
+	Lock(NULL);
+	if (*aSlot != NULL)
+		standin_complete(*aSlot, KErrCancel);
+	*aSlot = NULL;
+	Unlock();
+}
+
+void RWsSession_EventReady(RWsSession *aThis, TRequestStatus *aStatus)
+{
+	Request(&eventStatus, aStatus);
 }
 ORDINAL(1, RWsSession_EventReady)
 
 void RWsSession_EventReadyCancel(RWsSession *aThis)
 {
-	Lock(NULL);
-	if (eventStatus != NULL)
-		standin_complete(eventStatus, KErrCancel);
-	eventStatus = NULL;
-	Unlock();
+	Cancel(&eventStatus);
 }
 ORDINAL(23, RWsSession_EventReadyCancel)
 
@@ -587,21 +598,13 @@ ORDINAL(27, RWsSession_SimulateKeyEvent)
 
 void RWsSession_RedrawReady(RWsSession *aThis, TRequestStatus *aStatus)
 {
-	Lock(NULL);
-	aStatus->iStatus = KRequestPending;
-	redrawStatus = aStatus;
-	Wake();
-	Unlock();
+	Request(&redrawStatus, aStatus);
 }
 ORDINAL(7, RWsSession_RedrawReady)
 
 void RWsSession_RedrawReadyCancel(RWsSession *aThis)
 {
-	Lock(NULL);
-	if (redrawStatus != NULL)
-		standin_complete(redrawStatus, KErrCancel);
-	redrawStatus = NULL;
-	Unlock();
+	Cancel(&redrawStatus);
 }
 ORDINAL(29, RWsSession_RedrawReadyCancel)
 
