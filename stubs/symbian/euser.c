@@ -10,16 +10,55 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/mman.h>
+#include <unistd.h>
 
 /* Each cell is mapped on its own, its size kept in front of it. */
 #define CELL_HEADER 16
+
+#ifdef MAP_32BIT
+static void *MapLow(size_t aSize)
+{
+	return mmap(NULL, aSize, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS | MAP_32BIT, -1, 0);
+}
+#else
+/* No MAP_32BIT (aarch64): each mapping is asked for at a low hint, the next past the last cell.
+ * The kernel maps a free hint as it is and a taken one high; a high mapping is given back and the
+ * next hint tried. Past 2^31 the hints start again from the bottom, where freed cells left room. */
+#define LOW_BOTTOM ((uintptr_t)0x10000000)
+#define LOW_TOP ((uintptr_t)0x80000000)
+static pthread_mutex_t lowLock = PTHREAD_MUTEX_INITIALIZER;
+static uintptr_t lowHint = LOW_BOTTOM;
+
+static void *MapLow(size_t aSize)
+{
+	uintptr_t page = (uintptr_t)sysconf(_SC_PAGESIZE);
+	uintptr_t span = (aSize + page - 1) & ~(page - 1);
+	void *p = MAP_FAILED;
+	pthread_mutex_lock(&lowLock);
+	uintptr_t hint = lowHint;
+	for (uintptr_t tried = 0; span <= LOW_TOP - LOW_BOTTOM && tried < LOW_TOP - LOW_BOTTOM; tried += span, hint += span) {
+		if (hint + span > LOW_TOP)
+			hint = LOW_BOTTOM;
+		p = mmap((void *)hint, span, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS, -1, 0);
+		if (p != MAP_FAILED && (uintptr_t)p + span <= LOW_TOP) {
+			lowHint = (uintptr_t)p + span;
+			break;
+		}
+		if (p != MAP_FAILED)
+			munmap(p, span);
+		p = MAP_FAILED;
+	}
+	pthread_mutex_unlock(&lowLock);
+	return p;
+}
+#endif
 
 void *User_Alloc(TInt aSize)
 {
 	if (aSize < 0)
 		return NULL;
 	size_t total = (size_t)aSize + CELL_HEADER;
-	void *p = mmap(NULL, total, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS | MAP_32BIT, -1, 0);
+	void *p = MapLow(total);
 	if (p == MAP_FAILED)
 		return NULL;
 	*(size_t *)p = total;
