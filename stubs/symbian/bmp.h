@@ -17,7 +17,8 @@ typedef struct TBmpInfo
 	const uint8_t *iPixels;
 } TBmpInfo;
 
-/* Reads the headers: KErrCorrupt for what is no BMP, KErrNotSupported for other kinds. */
+/* Reads the headers: KErrCorrupt for what is no BMP, KErrNotSupported for other kinds,
+ * KErrUnderflow (aInfo filled) when the data ends before the last row of pixels. */
 TInt standin_bmp_parse(const uint8_t *aData, size_t aLength, TBmpInfo *aInfo);
 /* The pixel at (x,y), top row first, as 0xAARRGGBB; alpha 0xFF in a 24-bit image. */
 TUint standin_bmp_pixel(const TBmpInfo *aInfo, TInt aX, TInt aY);

@@ -80,9 +80,14 @@ TInt standin_bitmap_create(CFbsBitmap *aBitmap, TSize aSize, TInt aMode)
 {
 	if (aSize.iWidth < 0 || aSize.iHeight < 0)
 		return KErrArgument;
+	/* A bitmap that its 32-bit sizes cannot hold: no memory for it. */
+	if (aSize.iWidth > INT32_MAX / 4 - 8)
+		return KErrNoMemory;
 	TInt stride = standin_scanline_length(aSize.iWidth, aMode);
 	if (stride < 0)
 		return aMode == EColor16 || aMode == EColor256 ? KErrNotSupported : KErrArgument;
+	if ((int64_t)stride * aSize.iHeight > INT32_MAX)
+		return KErrNoMemory;
 	BitmapData *data = calloc(1, sizeof(BitmapData));
 	data->iPixels = User_AllocZ(stride * aSize.iHeight);
 	if (data->iPixels == NULL)

@@ -28,15 +28,13 @@ TInt standin_bmp_parse(const uint8_t *aData, size_t aLength, TBmpInfo *aInfo)
 	if ((bits != 24 && bits != 32) || Get32(aData + 30) != 0)
 		return KErrNotSupported;
 	uint64_t stride = ((uint64_t)width * bits / 8 + 3) & ~3u, rows = height < 0 ? -height : height;
-	if (offset > aLength || stride > aLength || stride * rows > aLength - offset)
-		return KErrCorrupt;
 	aInfo->iSize.iWidth = width;
 	aInfo->iSize.iHeight = rows;
 	aInfo->iBits = bits;
 	aInfo->iStride = stride;
 	aInfo->iTopDown = height < 0;
 	aInfo->iPixels = aData + offset;
-	return KErrNone;
+	return offset > aLength || stride > aLength || stride * rows > aLength - offset ? KErrUnderflow : KErrNone;
 }
 
 TUint standin_bmp_pixel(const TBmpInfo *aInfo, TInt aX, TInt aY)

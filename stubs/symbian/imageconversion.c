@@ -33,15 +33,18 @@ typedef struct CImageDecoder
 {
 	uint8_t *iData;
 	TBmpInfo iBmp;
+	TInt iError; /* KErrUnderflow when the pixels are cut short: the decode finds it */
 	TFrameInfo iFrame;
 } CImageDecoder;
 
-/* Takes the bytes (malloc'd) of a BMP; NULL, the bytes released, for anything else. */
+/* Takes the bytes (malloc'd) of a BMP, whole or cut short; NULL, the bytes released, for
+ * anything else. */
 static CImageDecoder *NewDecoder(uint8_t *aData, size_t aLength)
 {
 	TBmpInfo bmp;
 	CImageDecoder *self = NULL;
-	if (aData != NULL && standin_bmp_parse(aData, aLength, &bmp) == KErrNone)
+	TInt err = aData != NULL ? standin_bmp_parse(aData, aLength, &bmp) : KErrNoMemory;
+	if (err == KErrNone || err == KErrUnderflow)
 		self = User_AllocZ(sizeof(CImageDecoder));
 	if (self == NULL)
 	{
@@ -50,6 +53,7 @@ static CImageDecoder *NewDecoder(uint8_t *aData, size_t aLength)
 	}
 	self->iData = aData;
 	self->iBmp = bmp;
+	self->iError = err;
 	TFrameInfo *f = &self->iFrame;
 	f->iFrameCoords[2] = f->iOverallSizeInPixels.iWidth = bmp.iSize.iWidth;
 	f->iFrameCoords[3] = f->iOverallSizeInPixels.iHeight = bmp.iSize.iHeight;
@@ -102,12 +106,13 @@ const TFrameInfo *CImageDecoder_FrameInfo(const CImageDecoder *aThis, TInt aFram
 }
 ORDINAL(298, CImageDecoder_FrameInfo)
 
-/* Decodes the frame into the bitmap and the alpha into the mask, where they have pixels. */
+/* Decodes the frame into the bitmap and the alpha into the mask, where they have pixels; data cut
+ * short completes with KErrUnderflow. */
 void CImageDecoder_ConvertMask(CImageDecoder *aThis, TRequestStatus *aStatus, CFbsBitmap *aBitmap,
 	CFbsBitmap *aMask, TInt aFrameNumber)
 {
 	const TBmpInfo *b = &aThis->iBmp;
-	for (TInt y = 0; aFrameNumber == 0 && y < b->iSize.iHeight; y++)
+	for (TInt y = 0; aFrameNumber == 0 && aThis->iError == KErrNone && y < b->iSize.iHeight; y++)
 		for (TInt x = 0; x < b->iSize.iWidth; x++)
 		{
 			TUint argb = standin_bmp_pixel(b, x, y);
@@ -115,7 +120,7 @@ void CImageDecoder_ConvertMask(CImageDecoder *aThis, TRequestStatus *aStatus, CF
 			if (aMask != NULL)
 				standin_bitmap_set(aMask, x, y, 0xFF000000u | (argb >> 24) * 0x010101u);
 		}
-	standin_complete(aStatus, aFrameNumber == 0 ? KErrNone : KErrArgument);
+	standin_complete(aStatus, aFrameNumber == 0 ? aThis->iError : KErrArgument);
 }
 ORDINAL(31, CImageDecoder_ConvertMask)
 

@@ -34,7 +34,7 @@ typedef struct { TUint iLength; const uint8_t *iPtr; } TDesC8;
 enum
 {
 	KErrNone = 0, KErrNotFound = -1, KErrGeneral = -2, KErrCancel = -3, KErrNoMemory = -4,
-	KErrNotSupported = -5, KErrArgument = -6, KErrBadHandle = -8, KErrPathNotFound = -12,
+	KErrNotSupported = -5, KErrArgument = -6, KErrBadHandle = -8, KErrUnderflow = -10, KErrPathNotFound = -12,
 	KErrCorrupt = -20, KErrAccessDenied = -21, KErrEof = -25, KErrBadName = -28
 };
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
+using Symbian.OS;
 using Symbian.Windowing;
 using Symbian.Windowing.Bmp;
 using Xunit;
@@ -121,6 +122,17 @@ namespace Symbian.Drawing.Tests
 			Assert.Throws<ArgumentException>(() => new Bitmap(path));
 		}
 
+		// The headers are whole, the last row is cut short: the decode fails with KErrUnderflow.
+		[Fact]
+		public void ImageCutShortFailsWithTheDecodersError()
+		{
+			byte[] cut = Bmp(32, false)[..^10];
+			string path = PathOf("cut.bmp");
+			File.WriteAllBytes(path, cut);
+			Assert.Equal(-10, Assert.Throws<SymbianException>(() => new Bitmap(path)).ErrorCode);
+			Assert.Equal(-10, Assert.Throws<SymbianException>(() => new Bitmap(new MemoryStream(cut))).ErrorCode);
+		}
+
 		[Fact]
 		public void LoadsMemoryStreamWhole()
 		{
@@ -198,6 +210,7 @@ namespace Symbian.Drawing.Tests
 				Assert.Throws<ArgumentNullException>(() => bitmap.Save(null, ImageFormat.Bmp));
 				Assert.Throws<ArgumentNullException>(() => bitmap.Save(PathOf("a.bmp"), null));
 				Assert.Throws<DirectoryNotFoundException>(() => bitmap.Save(PathOf("no/a.bmp"), ImageFormat.Bmp));
+				Assert.Throws<NotSupportedException>(() => bitmap.Save(PathOf("a.png"), ImageFormat.Png));
 			}
 		}
 

@@ -229,7 +229,16 @@ namespace Symbian.Windowing
 		{
 			IntPtr p = Marshal.AllocForNativeType(NativeType.Int32);
 			ctor(p,CEikonEnv.Static.WsSession);
-			ConstructWindow(p,parent,(uint)p.ToInt32());
+			try
+			{
+				ConstructWindow(p,parent,(uint)p.ToInt32());
+			}
+			catch
+			{
+				// A window that failed to construct is freed, since no caller gets its pointer.
+				Marshal.FreeNativeObject(ref p);
+				throw;
+			}
 			return p;
 		}
 

@@ -72,8 +72,10 @@ namespace Symbian.Windowing
 			if (!_disposed) {
 				if (disposing)
 					GC.SuppressFinalize (this);
-				if (!ownedExternally)
+				if (!ownedExternally) {
 					Close ();
+					Marshal.FreeNativeObject (ref _this);
+				}
 				_disposed = true;
 			}
 		}

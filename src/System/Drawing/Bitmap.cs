@@ -101,8 +101,9 @@ namespace System.Drawing
 
 			// draw image on it
 			nativeBitGc.BitBlt(srBitmap.NativeBitmap, new Point(0, 0));
-			// Only the graphics context is disposed here, not the bitmap device.
+			// The graphics context and the bitmap device are released; the bitmap stays.
 			nativeBitGc.Dispose();
+			nativeBitmapDevice.Dispose();
 			
 			// clone mask if any
 
@@ -120,6 +121,7 @@ namespace System.Drawing
 				
 				nativeBitGc.BitBlt(srBitmap.NativeBitmapMask, new Point(0, 0));
 				nativeBitGc.Dispose();
+				nativeBitmapDevice.Dispose();
 			}
 		}
 		

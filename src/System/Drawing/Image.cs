@@ -198,7 +198,9 @@ namespace System.Drawing
 				throw new ArgumentException("Bitmap not initialized, cannot save");
 			}
 			
-			_nativeBitmap.Save(filename);
+			// The encoder for the format's MIME type writes the file.
+			using (CImageEncoder encoder = CImageEncoder.CreateForFile(filename, "image/" + format.ToString().ToLowerInvariant()))
+				encoder.Convert(_nativeBitmap);
 		}
 		#endregion
     }

@@ -68,8 +68,14 @@ namespace Symbian.Windowing.Bmp
             // The decoder is released once the decode completes; the bitmap and mask remain owned
             // by this task for the caller to take.
             imageDecoder.Dispose();
-            // The completion status is not examined here, so a failed decode still returns
-            // normally.
+            if (status != Error.KErrNone) {
+                // A failed decode releases the bitmap and mask and raises the mapped error.
+                decodedBitmap.Dispose();
+                if (mask != null) {
+                    mask.Dispose();
+                }
+                Utilities.MapNativeErrorToManagedException((int)status);
+            }
             return null;
         }
 

@@ -40,15 +40,18 @@ namespace Symbian.Windowing.Bmp
             }
 
 			unsafe {
-				// The descriptor holds the raw address of the pinned array, and that pin ends when
-				// the fixed block exits.
+				// The decoder reads the descriptor and the bytes until the decode completes, so
+				// both are kept on the pinned object heap, where the collector never moves them.
+				byte[] pinnedData = GC.AllocateUninitializedArray<byte>(this.data.Length, true);
+				this.data.CopyTo(pinnedData, 0);
+				this.data = pinnedData;
 				fixed (byte* dataPtr = this.data) {
-					sourceData = new TDesC8(dataPtr, this.data.Length);
+					sourceData[0] = new TDesC8(dataPtr, this.data.Length);
 				}
 			}
 			
 			// Passed by ref so the decoder reads the descriptor stored in this field.
-			imageDecoder = CImageDecoder.CreateFromData(ref this.sourceData);
+			imageDecoder = CImageDecoder.CreateFromData(ref this.sourceData[0]);
 			
 			{
                 var fi = imageDecoder.FrameInfo(0);
@@ -79,9 +82,12 @@ namespace Symbian.Windowing.Bmp
             // The decoder is released before the status check, so it is freed on failure too.
             imageDecoder.Dispose();
             if (status != Error.KErrNone) {
-                // Any status other than KErrNone turns into a plain exception raised from the
-                // completion.
-                throw new Exception();
+                // A failed decode releases the bitmap and mask and raises the mapped error.
+                decodedBitmap.Dispose();
+                if (mask != null) {
+                    mask.Dispose();
+                }
+                Utilities.MapNativeErrorToManagedException((int)status);
             }
             return null;
         }
@@ -138,9 +144,9 @@ namespace Symbian.Windowing.Bmp
         private byte[] data;
  
         /// <summary>
-        /// The source raw data.
+        /// The source raw data's descriptor, on the pinned object heap.
         /// </summary>
-        private TDesC8 sourceData;
+        private TDesC8[] sourceData = GC.AllocateArray<TDesC8>(1, true);
         
 		#endregion
     }
