@@ -99,13 +99,11 @@ namespace Symbian.Windowing
             {
                 if (_dpi.IsEmpty)
                 {
-                    // Despite the variable names, both values are twips per 100 pixels: one
-                    // horizontal, one vertical.
-                    int oneTwoInPixels = HorizontalPixelsToTwips(100);
-                    int oneTwoInTwips = VerticalPixelsToTwips(100);
+                    int horizontalHundredPixelsInTwips = HorizontalPixelsToTwips(100);
+                    int verticalHundredPixelsInTwips = VerticalPixelsToTwips(100);
                     
-                    _dpi.Width = this.HundredTwipsToDpi(oneTwoInPixels);
-                    _dpi.Height = this.HundredTwipsToDpi(oneTwoInTwips);
+                    _dpi.Width = this.HundredPixelsInTwipsToDpi(horizontalHundredPixelsInTwips);
+                    _dpi.Height = this.HundredPixelsInTwipsToDpi(verticalHundredPixelsInTwips);
                 }
                 return _dpi;
             }
@@ -165,7 +163,7 @@ namespace Symbian.Windowing
         /// rounded to the nearest multiple of 24. For example, 1000 twips gives 90, then
         /// (90+12)/24*24 = 96. Zero input throws DivideByZeroException.
         /// </summary>
-        private float HundredTwipsToDpi(int hundredPixelsInTwips)
+        private float HundredPixelsInTwipsToDpi(int hundredPixelsInTwips)
         {
             return (90000 / hundredPixelsInTwips + 12) / 24 * 24;
         }
