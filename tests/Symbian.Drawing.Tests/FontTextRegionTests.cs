@@ -101,7 +101,7 @@ namespace Symbian.Drawing.Tests
 		{
 			CFbsFont font = Font20(NewDevice());
 			TOpenFontMetrics metrics = font.GetFontMetrics();
-			Assert.Equal(new[] { 20, 16, 4, 0, 24 }, new[] { font.Height, font.Ascent, font.Descent, font.BaselineOffset, font.FontLineGapInTwips });
+			Assert.Equal(new[] { 20, 16, 4, 0, 24 }, new[] { font.Height, font.Ascent, font.Descent, font.BaselineOffset, font.FontLineGapInPixels });
 			Assert.Equal(new[] { 20, 16, 4, 10 }, new int[] { metrics.Size, metrics.Ascent, metrics.Descent, metrics.MaxWidth });
 			Assert.Equal(30, font.TextWidthInPixels("abc"));
 		}

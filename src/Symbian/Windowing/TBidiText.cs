@@ -80,7 +80,7 @@ namespace Symbian.Windowing
         {
             // The line-gap value is passed as baseline spacing, as returned, with no unit
             // conversion.
-            int lineGap = nativeFont.FontLineGapInTwips;
+            int lineGap = nativeFont.FontLineGapInPixels;
 
             this.WrapText(wrappingWidth, nativeFont);
 

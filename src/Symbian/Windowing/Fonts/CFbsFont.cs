@@ -37,10 +37,10 @@ namespace Symbian.Windowing.Fonts
         static extern int ExtendedFunction(IntPtr font, int functionId, IntPtr param);
 
         /// <summary>
-        /// Value from the font's extended function with the line-gap id. The name reports twips,
-        /// but no conversion is done here.
+        /// Value from the font's extended function with the line-gap id: the recommended distance
+        /// between baselines, in pixels.
         /// </summary>
-        internal int FontLineGapInTwips
+        internal int FontLineGapInPixels
         {
             get { return ExtendedFunction(KFontLineGap); }
         }
@@ -123,8 +123,7 @@ namespace Symbian.Windowing.Fonts
             if (text == null) { return 0; }
             if (text == string.Empty) { return 0; }
             var aText = new TPtrC16(text);
-            var textWidth = TextWidthInPixels(_this, ref aText);
-            return textWidth;
+            return TextWidthInPixels(_this, ref aText);
         }
 
         /// <summary>
