@@ -568,7 +568,7 @@ void RWsSession_EventReadyCancel(RWsSession *aThis)
 }
 ORDINAL(23, RWsSession_EventReadyCancel)
 
-/* The oldest event; EventNull (all zero) when none waits. */
+/* The oldest event; EEventNull (all zero) when none waits. */
 void RWsSession_GetEvent(RWsSession *aThis, TWsEvent *aEvent)
 {
 	Lock(NULL);

@@ -180,7 +180,7 @@ namespace Symbian.Drawing.Tests
 		{
 			RWsSession session = Env.WsSession;
 			var e = TWsEvent.Empty;
-			do session.GetEvent(ref e); while (e.Type != TEventCode.EventNull);
+			do session.GetEvent(ref e); while (e.Type != TEventCode.EEventNull);
 			var group = new RWindowGroup();
 			group.Construct(0x66, true);
 			var status = new TRequestStatus();
@@ -194,7 +194,7 @@ namespace Symbian.Drawing.Tests
 			Assert.Equal(0, status.Int);
 			session.GetEvent(ref e);
 			Assert.True(e.IsKeyEvent);
-			Assert.Equal((TEventCode.EventKey, 0x66u, tab), (e.Type, e.Handle, e.KeyEvent));
+			Assert.Equal((TEventCode.EEventKey, 0x66u, tab), (e.Type, e.Handle, e.KeyEvent));
 			session.GetEvent(ref e);
 			Assert.Equal(new TKeyEvent(97, 'A', 0, 0), e.KeyEvent);
 			session.EventReady(ref status);

@@ -84,7 +84,7 @@ namespace Symbian.Windowing
 		EHorizontalHatchBrush,
 		ERearwardDiagonalHatchBrush,
 		ESquareCrossHatchBrush,
-		EDiamondCrossHatchBrus
+		EDiamondCrossHatchBrush
 	};
 
 	internal enum TKeyCode : uint
@@ -217,11 +217,11 @@ namespace Symbian.Windowing
 	internal enum TEventCode 
 	{
 		/// <summary>
-		/// EventNull = 0, EventKey = 1, EEventKeyUp = 2 and EEventKeyDown = 3. Only the last two
-		/// entries have explicit values.
+		/// EEventNull = 0, EEventKey = 1, EEventKeyUp = 2 and EEventKeyDown = 3, by declaration
+		/// order.
 		/// </summary>
-		EventNull,
-		EventKey,
+		EEventNull,
+		EEventKey,
 		EEventKeyUp,
 		EEventKeyDown ,
 		EEventModifiersChanged,

@@ -41,10 +41,10 @@ namespace Symbian.Windowing
 		/// <summary>
 		/// Only these three codes count. EEventKeyRepeat (100) does not.
 		/// </summary>
-		public bool IsKeyEvent { get { return Type == TEventCode.EEventKeyDown  ||  Type == TEventCode.EEventKeyUp  ||  Type == TEventCode.EventKey;}}
+		public bool IsKeyEvent { get { return Type == TEventCode.EEventKeyDown  ||  Type == TEventCode.EEventKeyUp  ||  Type == TEventCode.EEventKey;}}
 
 		/// <summary>
-		/// All fields are zero, so Type reads as EventNull (0).
+		/// All fields are zero, so Type reads as EEventNull (0).
 		/// </summary>
 		public static TWsEvent Empty
 		{
