@@ -143,16 +143,16 @@ namespace Symbian.Windowing
 
 		internal CWindowGc(IntPtr nativeContext):base(nativeContext,false){}
 
-		public static CWindowGc CreateContext(CWsScreenDevice sd)
+		public static CWindowGc CreateContext(CWsScreenDevice screenDevice)
 		{
-			IntPtr p = IntPtr.Zero;
+			IntPtr nativeContext;
 			// The screen device creates the native context. This wrapper only holds the resulting
 			// pointer.
-			sd.CreateContext(out p);
-			return new CWindowGc(p);
+			screenDevice.CreateContext(out nativeContext);
+			return new CWindowGc(nativeContext);
 		}
 
-		#region IPSWindowGc Members
+		#region IGraphicsContext Members
 		public IntPtr Pointer
 		{
 			get
@@ -406,16 +406,14 @@ namespace Symbian.Windowing
 					return;
 				}
 			}
-			DrawBitmap(this.NativePtr, ref destRect, ((Bitmap)image).NativeBitmap.NativePointer, ref sourceRect); 
+			DrawBitmap(this.NativePtr, ref destRect, bmp.NativeBitmap.NativePointer, ref sourceRect); 
 		}
 
 		public void SetFont(CFbsFont nativeFont, bool underline,bool strikeout)
 		{
 			this.UseFont(nativeFont); 
-			// The underline and strikethrough enums are given 1 for on and 0 for off, so those
-			// enum values must keep that meaning.
-			SetUnderlineStyle(this.NativePtr, (TFontUnderline)(underline ? 1 : 0));
-			SetStrikethroughStyle(this.NativePtr, (TFontStrikethrough)(strikeout ? 1 : 0));
+			SetUnderlineStyle(this.NativePtr, underline ? TFontUnderline.EUnderlineOn : TFontUnderline.EUnderlineOff);
+			SetStrikethroughStyle(this.NativePtr, strikeout ? TFontStrikethrough.EStrikethroughOn : TFontStrikethrough.EStrikethroughOff);
 		}
 
 		public void DrawPolygon(Point[] points)
