@@ -142,8 +142,7 @@ namespace Symbian.Windowing
                 // wraps the same native environment, and the constructor throws if none exists.
                 if (instance == null) 
                 {
-    				IntPtr env =CEikonEnv.StaticImpl();
-    				instance = new CEikonEnv(env);
+    				instance = new CEikonEnv(CEikonEnv.StaticImpl());
                 }
 				return instance;
 			}

@@ -182,10 +182,7 @@ namespace Symbian.Windowing
                 {
                     throw new ArgumentException();
                 }
-                IntPtr native = IndexOperator(_this, index);
-                Rectangle* pRect = (Rectangle*)native;
-                Rectangle managed = *pRect;
-                return managed;
+                return *(Rectangle*)IndexOperator(_this, index);
             }
         }
 

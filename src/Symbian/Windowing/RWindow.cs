@@ -32,7 +32,7 @@ namespace Symbian.Windowing
 		{
 			// Truncates the pointer to 32 bits, which holds only while native pointers are 32 bits
 			// wide.
-			get { return ((IntPtr)_this).ToInt32(); }
+			get { return _this.ToInt32(); }
 		}
 		
 		public IntPtr NativePointer
@@ -348,8 +348,7 @@ namespace Symbian.Windowing
 		
 		public static void SetPointerCaptureForWindow(IntPtr window, CaptureFlags flags)
 		{
-			int val = (int)flags;
-			SetPointerCapture(window,val);
+			SetPointerCapture(window,(int)flags);
 		}
 
 		public static Point InquireOffsetForWindow(IntPtr window,IntPtr otherWindow)

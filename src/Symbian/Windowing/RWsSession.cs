@@ -140,8 +140,7 @@ namespace Symbian.Windowing
 		{
 			get
 			{
-				int count = ResourceCountImpl (this);
-				return count;
+				return ResourceCountImpl (this);
 			}
 		}
 

@@ -19,9 +19,9 @@ namespace Symbian.Windowing
         }
         public TKeyEvent(uint code, int scanCode, uint modifiers, int repeats)
         {
-            _code = (uint)code;
+            _code = code;
             _scanCode = (TStdScanCode)scanCode;
-            _modifiers = (uint)modifiers;
+            _modifiers = modifiers;
             _repeats = repeats;
         }
         public TKeyCode Code { get { return (TKeyCode)_code; } set { _code = (uint)value; } }

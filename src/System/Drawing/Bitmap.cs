@@ -64,11 +64,9 @@ namespace System.Drawing
 
 			var color = TRgb.FromColor(this._maskGenerator);
 			
-			// Have helper build the mask.
-			var mode = (int)nativeOriginal.DisplayMode;
 			// The native helper fills the mask using the transparent colour and the original's
 			// display mode, passed as an int.
-			MakeDirectL(nativeOriginal.NativePointer, ref color, nativeBitmap.NativePointer, mode);
+			MakeDirectL(nativeOriginal.NativePointer, ref color, nativeBitmap.NativePointer, (int)nativeOriginal.DisplayMode);
 		}
 
 		[DllImport ("nativehelper.dll", EntryPoint = "#78", CallingConvention = CallingConvention.Cdecl)]
@@ -281,8 +279,7 @@ namespace System.Drawing
 		/// <since>?</since>
 		public Color GetPixel (int x, int y)
 		{
-			var c = this.NativeBitmap.GetPixel(new Point(x, y));
-			return Color.FromRgb(c);
+			return Color.FromRgb(this.NativeBitmap.GetPixel(new Point(x, y)));
 		}
 		
 		/// <summary>
