@@ -31,8 +31,8 @@ namespace Symbian.Windowing
         private bool _disposed;
         public TBidiText(string text, int maxLines)
         {
-            TPtrC16 name = new TPtrC16(text);
-            _this = NewL(ref name, maxLines);
+            TPtrC16 textDescriptor = new TPtrC16(text);
+            _this = NewL(ref textDescriptor, maxLines);
         }
 
         public void Dispose()

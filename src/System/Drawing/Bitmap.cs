@@ -82,15 +82,15 @@ namespace System.Drawing
 		public Bitmap(Image image)
 		{
 			// Only Bitmap sources are accepted; other Image types raise ArgumentException.
-			var srBitmap = image as Bitmap;
-			if(srBitmap == null)
+			var sourceBitmap = image as Bitmap;
+			if(sourceBitmap == null)
 				throw new ArgumentException();
 
 			// construct the bitmap
 			CFbsBitmap nativeBitmap = new CFbsBitmap();
 			// The copy keeps the source's size and display mode, so the blit copies pixels one for
 			// one.
-			nativeBitmap.Create(srBitmap.Size, srBitmap.NativeBitmap.DisplayMode);
+			nativeBitmap.Create(sourceBitmap.Size, sourceBitmap.NativeBitmap.DisplayMode);
 			this.NativeBitmap = nativeBitmap;
 			_size = nativeBitmap.Size;
 
@@ -98,26 +98,26 @@ namespace System.Drawing
 			CFbsBitGc nativeBitGc = nativeBitmapDevice.CreateContext();
 
 			// draw image on it
-			nativeBitGc.BitBlt(srBitmap.NativeBitmap, new Point(0, 0));
+			nativeBitGc.BitBlt(sourceBitmap.NativeBitmap, new Point(0, 0));
 			// The graphics context and the bitmap device are released; the bitmap stays.
 			nativeBitGc.Dispose();
 			nativeBitmapDevice.Dispose();
 			
 			// clone mask if any
 
-			if (srBitmap.HasMask)
+			if (sourceBitmap.HasMask)
 			{
 				CFbsBitmap nativeBitmapMask = new CFbsBitmap();
-				nativeBitmapMask.Create(srBitmap.NativeBitmapMask.Size, srBitmap.NativeBitmapMask.DisplayMode);
+				nativeBitmapMask.Create(sourceBitmap.NativeBitmapMask.Size, sourceBitmap.NativeBitmapMask.DisplayMode);
 				this.NativeBitmapMask = nativeBitmapMask;
 				// The inversion flag is copied along with the mask so that masking behaves the
 				// same on the copy.
-				this._invertMask = srBitmap._invertMask;
+				this._invertMask = sourceBitmap._invertMask;
 				
 				nativeBitmapDevice = new CFbsBitmapDevice(nativeBitmapMask);
 				nativeBitGc = nativeBitmapDevice.CreateContext();
 				
-				nativeBitGc.BitBlt(srBitmap.NativeBitmapMask, new Point(0, 0));
+				nativeBitGc.BitBlt(sourceBitmap.NativeBitmapMask, new Point(0, 0));
 				nativeBitGc.Dispose();
 				nativeBitmapDevice.Dispose();
 			}

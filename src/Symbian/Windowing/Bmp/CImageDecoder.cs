@@ -26,17 +26,17 @@ namespace Symbian.Windowing.Bmp
         }
 
         [DllImport("imageconversion.dll", EntryPoint = "#34", CallingConvention = CallingConvention.Cdecl)]
-        private static extern IntPtr DataNewL(RFs fileServerSesssion, ref TDesC8 sourceData, ref TDesC8 mimeType, Options options);
+        private static extern IntPtr DataNewL(RFs fileServerSession, ref TDesC8 sourceData, ref TDesC8 mimeType, Options options);
 
 		/// <summary>
 		/// Passing 0 for the image type, subtype and decoder UID leaves the choice of decoder to
 		/// the native side.
 		/// </summary>
 		[DllImport("imageconversion.dll", EntryPoint = "#33", CallingConvention = CallingConvention.Cdecl)]
-		private static extern IntPtr DataNewL(RFs fileServerSesssion, ref TDesC8 sourceData, Options options/*CImageDecoder::TOptions*/, int imageType/*TImageType*/, int imageSubType/*TImageSubType*/, int decoderUid/*for explicit decoder selection*/);
+		private static extern IntPtr DataNewL(RFs fileServerSession, ref TDesC8 sourceData, Options options/*CImageDecoder::TOptions*/, int imageType/*TImageType*/, int imageSubType/*TImageSubType*/, int decoderUid/*for explicit decoder selection*/);
 
 		[DllImport("imageconversion.dll", EntryPoint = "#36", CallingConvention = CallingConvention.Cdecl)]
-		private static extern IntPtr FileNewL(RFs fileServerSesssion, ref TPtrC16 sourceFileName, Options options, int imageType, int imageSubType, int decoderUid);
+		private static extern IntPtr FileNewL(RFs fileServerSession, ref TPtrC16 sourceFileName, Options options, int imageType, int imageSubType, int decoderUid);
 
 		/// <summary>
 		/// Two overloads share each ordinal; they differ only in how the request status is passed,

@@ -17,9 +17,9 @@ namespace Symbian.Windowing.Bmp
 		/// No zero check is made here, unlike the decoder, so Dispose simply skips the destructor
 		/// for a zero handle.
 		/// </summary>
-		private CImageEncoder(IntPtr nativeImageDecoder)
+		private CImageEncoder(IntPtr nativeImageEncoder)
 		{
-			thisPtr = nativeImageDecoder;
+			thisPtr = nativeImageEncoder;
 		}
 
 		[DllImport("imageconversion.dll", EntryPoint="#59", CallingConvention=CallingConvention.Cdecl)]
@@ -65,7 +65,7 @@ namespace Symbian.Windowing.Bmp
 		public static unsafe CImageEncoder CreateForFile(string fileName, string mimeType)
 		{
 			ActiveScheduler.EnsureThreadHasScheduler();
-			IntPtr ptr2;
+			IntPtr nativeEncoder;
 			TPtrC16 filename = new TPtrC16(fileName);
     		// The MIME type is passed as 8-bit ASCII, one byte per character; for example, a
     		// 10-character type gives a 10-byte descriptor.
@@ -75,9 +75,9 @@ namespace Symbian.Windowing.Bmp
 			fixed (byte* mime = mtBytes)
 			{
 				TDesC8 mimeSelector = new TDesC8(mime, mtBytes.Length);
-				ptr2 = CImageEncoder.FileNewL(RFs.Instance, ref filename, ref mimeSelector, 1);
+				nativeEncoder = CImageEncoder.FileNewL(RFs.Instance, ref filename, ref mimeSelector, 1);
 			}
-			return new CImageEncoder(ptr2);
+			return new CImageEncoder(nativeEncoder);
 		}
 
 		public void Convert(CFbsBitmap bitmap)

@@ -37,7 +37,7 @@ namespace Symbian.Windowing.Fonts
         public static TFontSpec CreateFontSpecInTwips(Font font, MGraphicsDeviceMap device)
         {
             TFontSpec spec = CreateFontSpec(font);
-            spec.Height = device.VerticalPixelsToTwips((int)(font.Size * device.Dpi.Height)) / 67; //67 is the diffenece between em and pt
+            spec.Height = device.VerticalPixelsToTwips((int)(font.Size * device.Dpi.Height)) / 67; //67 is the difference between em and pt
             return spec;
         }
 
